@@ -1,0 +1,6 @@
+public struct LocuteurParPhraseXml
+{
+    public string nomLocuteur;
+    public double debutPhrase;
+    public double finPhrase;
+}

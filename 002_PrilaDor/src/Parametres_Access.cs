@@ -104,8 +104,8 @@ namespace PrilaDor
 
         public void getScores(out double _scoreCorrect, out double _scoreIncorrect)
         {
-            _scoreCorrect = Utils.ConversionStringToDouble(SelectValueFromKey(Parameter.ParameterNames.SCORE_CORRECT_WORD));
-            _scoreIncorrect = Utils.ConversionStringToDouble(SelectValueFromKey(Parameter.ParameterNames.SCORE_INCORRECT_WORD));
+            _scoreCorrect = Utils.ConversionStringToDouble(SelectValueFromKey(Parameter.ParameterNames.ScoreCorrect));
+            _scoreIncorrect = Utils.ConversionStringToDouble(SelectValueFromKey(Parameter.ParameterNames.ScoreIncorrect));
         }
 
         /**

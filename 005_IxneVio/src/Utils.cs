@@ -252,11 +252,11 @@ namespace IxneVio
             if(!Directory.Exists(DirExtraction))
                 Directory.CreateDirectory(DirExtraction);
             unzipperStream = new ZipInputStream(File.OpenRead(ZIPFilepath));
-            path = DirExtraction + "\\ExtractZip_" + iExtract.ToString();
+            path = Path.Combine(DirExtraction, "ExtractZip_" + iExtract.ToString());
             while(Directory.Exists(path))
                 {
                     iExtract++;
-                     path = DirExtraction + "\\ExtractZip_" + iExtract.ToString();
+                     path = Path.Combine(DirExtraction, "ExtractZip_" + iExtract.ToString());
                 }
                 Directory.CreateDirectory(path);
                 while ((theEntry = unzipperStream.GetNextEntry()) != null)
@@ -266,7 +266,7 @@ namespace IxneVio
                     // create file 
                     if (filename != "")
                     {
-                        streamWriter = File.Create(path + "\\" + filename);
+                        streamWriter = File.Create(Path.Combine(path, filename));
 
                         int size;
                         byte[] data = new byte[2048];
@@ -305,12 +305,12 @@ namespace IxneVio
                 while ((theEntry = unzipperStream.GetNextEntry()) != null)
                 {
                   string filename = mycpt.ToString() + Path.GetFileName(theEntry.Name).Replace("?", "_");
-                  liste.Add(path + "\\" + filename);
+                  liste.Add(Path.Combine(path, filename));
 
                     // create file 
                     if (filename != "")
                     {
-                        streamWriter = File.Create(path + "\\" + filename);
+                        streamWriter = File.Create(Path.Combine(path, filename));
 
                         int size;
                         byte[] data = new byte[2048];
@@ -379,7 +379,7 @@ namespace IxneVio
         {
             try
             {
-                StreamWriter sw = new StreamWriter(Environment.CurrentDirectory + "\\trace.log", true);
+                StreamWriter sw = new StreamWriter(Path.Combine(Environment.CurrentDirectory, "trace.log"), true);
                 sw.WriteLine(String.Format("{0} - ", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")) + MethodName + " => " + Message);
                 sw.Close();
             }
@@ -507,7 +507,7 @@ namespace IxneVio
             {
                 new Log(1, "Fichier = " + fileToExtract.FullName);
                 string htmlfilepath = fileToExtract.FullName;
-                string pathExtract = Environment.CurrentDirectory + "\\tempExtract";
+                string pathExtract = Path.Combine(Environment.CurrentDirectory, "tempExtract");
                 Directory.CreateDirectory(pathExtract);
 
                 if (fileToExtract.Extension.ToLower().Equals(".zip"))
@@ -541,7 +541,7 @@ namespace IxneVio
                     //unique file in pathextract (different name)
                     try
                     {
-                        File.Copy(htmlfilepath, pathExtract + "\\" + fileToExtract.Name, true);
+                        File.Copy(htmlfilepath, Path.Combine(pathExtract, fileToExtract.Name), true);
                     }
                     catch (Exception)
                     {

@@ -66,7 +66,8 @@ namespace PridaTec
       ValueParameters,
       BooleanParameters,
       Shortcut,
-      Color
+      Color,
+      Editor
     }
 
     public string Key { get; set; }

@@ -100,7 +100,7 @@ namespace PridaTec
                 string transmFileName = FusionFile.NomFA;
                 
                 string fullPathHTML = transmFileName.Substring(0, transmFileName.ToLower().LastIndexOf(".wav")) + ".html";
-                if (File.Exists(ProjectTranscriptionPath + "\\" + fullPathHTML))
+                if (File.Exists(Path.Combine(ProjectTranscriptionPath, fullPathHTML)))
                 {
                     transmFileName = fullPathHTML;
                 }
@@ -108,7 +108,7 @@ namespace PridaTec
                 {
                     transmFileName = transmFileName.Substring(0, transmFileName.ToLower().LastIndexOf(".wav")) + ".xml";
                 }
-                theFile = ProjectTranscriptionPath + "\\" + transmFileName;
+                theFile = Path.Combine(ProjectTranscriptionPath, transmFileName);
 
                 if (File.Exists(theFile))
                 {

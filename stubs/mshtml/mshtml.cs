@@ -22,7 +22,7 @@ namespace mshtml
 
     public class HTMLDocument : IHTMLDocument2
     {
-        private readonly HtmlDocument _document = new HtmlDocument();
+        private readonly HtmlDocument _document = new HtmlDocument { OptionOutputOriginalCase = true };
         private readonly System.Text.StringBuilder _source = new System.Text.StringBuilder();
 
         public void write(params object[] psarray)

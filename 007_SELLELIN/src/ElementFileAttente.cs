@@ -124,7 +124,7 @@ namespace SELLELIN
             }
             
             FileInfo fileInfo = new FileInfo(_originalFileName);
-            string newFileName = fileInfo.DirectoryName + @"\" + newNameSansPathSansExt + fileInfo.Extension;
+            string newFileName = Path.Combine(fileInfo.DirectoryName, newNameSansPathSansExt + fileInfo.Extension);
             File.Copy(_originalFileName, newFileName, true );
             if (File.Exists(newFileName))
             {

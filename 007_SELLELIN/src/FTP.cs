@@ -196,7 +196,7 @@ namespace SELLELIN
                 if (_elem.Confidentiel)
                 {
                     string elemDirName = _elem.getDirectoryName();
-                    elemDirName = elemDirName.Substring(0  , elemDirName.LastIndexOf(@"\") );
+                    elemDirName = Path.GetDirectoryName(elemDirName);
                     string[] files = Directory.GetFiles(elemDirName, @"*.pub", SearchOption.TopDirectoryOnly);
                     if (files.Length > 0)                    {                        
                         Crypto.Crypto.encrypterFichier(files[0] , localFile, localFile + ".ENC");

@@ -34,4 +34,5 @@ INSERT INTO [Parametres] (paramKey, paramValue, paramCategory, paramDisplayName)
 ('SecurityPassword', '', 'System', NULL),
 ('ApplicationFilesPath', 'C:\VELMETRA', 'System', NULL),
 ('URLServerUpdate', 'https://www.transcription-vendor.example/update/', 'System', NULL),
-('URLServiceLicence', 'https://www.transcription-vendor.example/webservices/licence.php', 'System', NULL);
+('URLServiceLicence', 'https://www.transcription-vendor.example/webservices/licence.php', 'System', NULL),
+('Cle_Licence', '', 'System', NULL);

@@ -27,7 +27,7 @@ namespace ZalraNex
         }
         public void Insert(FichierAudio AudioFile)
         {
-            _dataManager.InsertFichierAudio(AudioFile.NomFA, AudioFile.ReferenceFA, AudioFile.AvancementFA.ToString(), AudioFile.IdJobFA, AudioFile.NiveauVolumeFA, AudioFile.TraitementAnnule, AudioFile.TraitementEnErreur, AudioFile.NumeroPiste, AudioFile.InclureBondeSon, AudioFile.ReferenceProjetFA, AudioFile.FichierOriginal);
+            _dataManager.InsertFichierAudio(AudioFile.ReferenceFA, AudioFile.NomFA, AudioFile.AvancementFA.ToString(), AudioFile.IdJobFA, AudioFile.NiveauVolumeFA, AudioFile.TraitementAnnule, AudioFile.TraitementEnErreur, AudioFile.NumeroPiste, AudioFile.InclureBondeSon, AudioFile.ReferenceProjetFA, AudioFile.FichierOriginal);
         }
 
         public void UpdateVolumeLevel(FichierAudio AudioFileToUpdate)
@@ -93,11 +93,11 @@ namespace ZalraNex
                 foreach (FichierAudio CurrentAudioFile in AudioFilesInQueue)
                 {
                     ProjInQueue = ProjCtrl.getProjectFromRef(CurrentAudioFile.ReferenceProjetFA);
-                    if (ProjInQueue != null && ProjInQueue.AvancementP != AvancementProjet.Termine)
+                    if (ProjInQueue != null && ProjInQueue.AvancementP != AvancementProjet.FiabilisationTerminee)
                     {
-                        string PathProject=System.IO.Path.Combine(Context.Current.Parameters(Parameter.ApplicationParameters.Application_Chemin_Projets), "Projects\\" + ProjInQueue.ReferenceP);
-                        PathAudioFile = System.IO.Path.Combine(PathProject, "FichiersAudio\\" + CurrentAudioFile.NomFA);
-                        PathTranscriptionFile = System.IO.Path.Combine(PathProject, "FichiersTranscription\\" + CurrentAudioFile.NomFA);
+                        string PathProject=System.IO.Path.Combine(Context.Current.Parameters(Parameter.ApplicationParameters.ApplicationFilesPath), "Projects", ProjInQueue.ReferenceP);
+                        PathAudioFile = System.IO.Path.Combine(PathProject, "FichiersAudio", CurrentAudioFile.NomFA);
+                        PathTranscriptionFile = System.IO.Path.Combine(PathProject, "FichiersTranscription", CurrentAudioFile.NomFA);
                         //retirer l'extension du fichier audio
                         PathTranscriptionFile = PathTranscriptionFile.Substring(0, PathTranscriptionFile.ToLower().LastIndexOf(".wav")) + ".xml";
 

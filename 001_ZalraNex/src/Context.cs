@@ -46,9 +46,9 @@ namespace ZalraNex{
             if (!_Parameters.ContainsKey(ParameterKey))
             {
                 string ParameterValue;
-                if (ParameterKey == Parameter.ApplicationParameters.Application_Chemin_Projets) // si le paramètre est le chemin des projets,
+                if (ParameterKey == Parameter.ApplicationParameters.ApplicationFilesPath) // si le paramètre est le chemin des projets,
                 {
-                    ParameterValue = Utils.getValueFromDbConfigFile(Parameter.ApplicationParameters.Application_Chemin_Projets.ToString()); // on va voir si un paramètre de configuration 
+                    ParameterValue = Utils.getValueFromDbConfigFile(Parameter.ApplicationParameters.ApplicationFilesPath.ToString()); // on va voir si un paramètre de configuration 
                     // ne prend pas le dessus pour isoler les projets de l'application. Cela va être le chemin VISTA_ProjectsDir passé en paramètre
                     if (ParameterValue == null)
                     {
@@ -314,7 +314,7 @@ namespace ZalraNex{
         public void UnqueueFile(FichierAudio fa)
         {
 
-            string pathFile = System.IO.Path.Combine(new string[] { Context.Current.Parameters(Parameter.ApplicationParameters.Application_Chemin_Projets), "Projects", fa.ReferenceProjetFA, "FichiersAudio", fa.NomFA });
+            string pathFile = System.IO.Path.Combine(new string[] { Context.Current.Parameters(Parameter.ApplicationParameters.ApplicationFilesPath), "Projects", fa.ReferenceProjetFA, "FichiersAudio", fa.NomFA });
             Context.Current.SRAP.supprimerDeLaFileAttente(pathFile, fa.ReferenceProjetFA);
         }
 
@@ -331,8 +331,8 @@ namespace ZalraNex{
 
             //construction des paths
             
-            string PathAudioFile = System.IO.Path.Combine(new string[] { Context.Current.Parameters(Parameter.ApplicationParameters.Application_Chemin_Projets), "Projects", oProjet.ReferenceP, "FichiersAudio", CurrentFile.NomFA });
-            string PathTranscriptionFile = System.IO.Path.Combine(new string[] { Context.Current.Parameters(Parameter.ApplicationParameters.Application_Chemin_Projets), "Projects", oProjet.ReferenceP, "FichiersTranscription", CurrentFile.NomFA.Substring(0, CurrentFile.NomFA.LastIndexOf(".")) + ".xml" });
+            string PathAudioFile = System.IO.Path.Combine(new string[] { Context.Current.Parameters(Parameter.ApplicationParameters.ApplicationFilesPath), "Projects", oProjet.ReferenceP, "FichiersAudio", CurrentFile.NomFA });
+            string PathTranscriptionFile = System.IO.Path.Combine(new string[] { Context.Current.Parameters(Parameter.ApplicationParameters.ApplicationFilesPath), "Projects", oProjet.ReferenceP, "FichiersTranscription", CurrentFile.NomFA.Substring(0, CurrentFile.NomFA.LastIndexOf(".")) + ".xml" });
             
             if (oProjet.AvancementP != AvancementProjet.EnIdentification)
             {
@@ -374,7 +374,7 @@ namespace ZalraNex{
             if (Projet != null)
             {
                 //le nom de la transcription doit être la meme ou presque que le nom du fichier audio
-                string dirTranscriptions = System.IO.Path.Combine(Parameters(Parameter.ApplicationParameters.Application_Chemin_Projets), "Projects", Projet.ReferenceP, "FichiersTranscription");
+                string dirTranscriptions = System.IO.Path.Combine(Parameters(Parameter.ApplicationParameters.ApplicationFilesPath), "Projects", Projet.ReferenceP, "FichiersTranscription");
 
                 if (Projet.FusionFile != null)
                 {
@@ -382,7 +382,7 @@ namespace ZalraNex{
                 }
                 else
                 {
-                    string dirTranscription = dirTranscriptions + "\\";
+                    string dirTranscription = dirTranscriptions + System.IO.Path.DirectorySeparatorChar;
                     try
                     {
                         string[] files = System.IO.Directory.GetFiles(dirTranscription, Projet.ReferenceP + "_*.html");
@@ -405,7 +405,7 @@ namespace ZalraNex{
                                 //retirer l'extension du fichier audio
                                 newfilename = newfilename.Substring(0, newfilename.ToLower().LastIndexOf(".wav")) + ".xml";
 
-                                string filename = dirTranscriptions + "\\" + newfilename;
+                                string filename = System.IO.Path.Combine(dirTranscriptions, newfilename);
                                 if (!System.IO.File.Exists(filename))
                                 {
                                     System.IO.File.Move(files[0], filename);
@@ -449,7 +449,7 @@ namespace ZalraNex{
                 try
                 {
                     System.Net.WebClient client = new System.Net.WebClient();
-                    client.DownloadString("http://" + (Server=="" ? Context.Current.Parameters(Parameter.ApplicationParameters.Update_Adresse_Web) : Server) + "/index.php");
+                    client.DownloadString("http://" + (Server=="" ? Context.Current.Parameters(Parameter.ApplicationParameters.URLServerUpdate) : Server) + "/index.php");
                     _isInternetConnected = true;
                 }
                 catch (Exception ex)
@@ -467,7 +467,7 @@ namespace ZalraNex{
             string Server = "";
             try
             {
-                Server = Current.Parameters(Parameter.ApplicationParameters.Update_Adresse_Web).ToLower();
+                Server = Current.Parameters(Parameter.ApplicationParameters.URLServerUpdate).ToLower();
                 Server = Server.Replace("http://", "").Replace("https://", "");
                 if (Server.IndexOf("/") != -1)
                 {

@@ -42,7 +42,7 @@ namespace ZalraNex
             {
                 if (this._nbSecondes_AvanceRapide == null)
                 {
-                    this._nbSecondes_AvanceRapide = Convert.ToInt32(this.getValue(Parameter.ParameterNames.Lecture_Valeur_Avance_Rapide));
+                    this._nbSecondes_AvanceRapide = Convert.ToInt32(this.getValue(Parameter.ParameterNames.NbSeconceAvanceRapide));
                 }
                 return this._nbSecondes_AvanceRapide;
             }
@@ -58,7 +58,7 @@ namespace ZalraNex
             {
                 if (this._nbSecondes_RetourRapide == null)
                 {
-                    this._nbSecondes_RetourRapide = Convert.ToInt32(this.getValue(Parameter.ParameterNames.Lecture_Valeur_Retour_Rapide));
+                    this._nbSecondes_RetourRapide = Convert.ToInt32(this.getValue(Parameter.ParameterNames.NbSeconceRetourRapide));
                 }
                 return this._nbSecondes_RetourRapide;
             }

@@ -1,7 +1,7 @@
 using IxneVio;
 using PrilaDor;
 using PridaTec;
-using PridaTec.Parameter;
+using static PridaTec.Parameter;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +88,7 @@ namespace ZalraNex
             {
                 if (bRemovalDeferred)
                 {
-                    ProjectToDelete.AvancementP = AvancementProjet.EN_COURS_SUPPRESSION;
+                    ProjectToDelete.AvancementP = AvancementProjet.ASupprimer;
                     Save(ProjectToDelete, false, true);
                 }
                 else
@@ -112,7 +112,7 @@ namespace ZalraNex
 
         public void DeleteFiles(Projet ProjectToDelete, bool OnlyAudioAndTranscription)
         {
-            string ProjectDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationDir), "Projects", ProjectToDelete.ReferenceP);
+            string ProjectDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Projects", ProjectToDelete.ReferenceP);
             if (Directory.Exists(ProjectDirectory))
             {
                 try
@@ -151,16 +151,16 @@ namespace ZalraNex
             List<Projet> projects;
             if (bForced)
             {
-                projects = _dataManager.SelectByDateMaxAndState(DateTime.MaxValue, AvancementProjet.EN_COURS_SUPPRESSION);
+                projects = _dataManager.SelectByDateMaxAndState(DateTime.MaxValue, AvancementProjet.ASupprimer);
             }
             else
             {
-                projects = _dataManager.SelectByDateMaxAndState(DateTime.Now.AddMonths(-1), AvancementProjet.EN_COURS_SUPPRESSION);
+                projects = _dataManager.SelectByDateMaxAndState(DateTime.Now.AddMonths(-1), AvancementProjet.ASupprimer);
             }
             int nbProjects = projects.Count;
             foreach (Projet p in projects)
             {
-                Delete(p, !bForced);
+                Delete(p, false);
             }
             return nbProjects;
         }
@@ -183,7 +183,7 @@ namespace ZalraNex
                 bConvertMP3 = true;
             else
                 bConvertMP3 = false;
-            ExportProject(ProjectToArchive, Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationDir), "Archive", Utils.FilenameConvert(ProjectToArchive.ReferenceP + "_" + ProjectToArchive.TitreP + ".zip")), bConvertMP3);
+            ExportProject(ProjectToArchive, Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Archive", Utils.FilenameConvert(ProjectToArchive.ReferenceP + "_" + ProjectToArchive.TitreP + ".zip")), bConvertMP3);
             new ProjectController().Delete(ProjectToArchive, false);
         }
         public bool IsProjectValide(Projet ProjectToValidate)
@@ -221,7 +221,7 @@ namespace ZalraNex
                     throw new Exception("Ce titre de projet est déjà utilisé par le système ; veuillez saisir un autre titre");
                 }
 
-                if (ProjectToValidate.AvancementP != AvancementProjet.EN_COURS_SUPPRESSION)
+                if (ProjectToValidate.AvancementP != AvancementProjet.ASupprimer)
                 {
                     foreach (Projet p in Context.Current.ProjectList)
                     {
@@ -248,14 +248,14 @@ namespace ZalraNex
         public bool ExportProject(Projet ProjectToExport, string ExportFilename, bool b_ConvertMP3)
         {
             // Source audiofile name
-            string ProjectDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationDir), "Projects", ProjectToExport.ReferenceP);
+            string ProjectDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Projects", ProjectToExport.ReferenceP);
             string SourceAudioFile = Path.Combine(ProjectDirectory, "FichiersAudio", ProjectToExport.FusionFile.NomFA);
             string Mp3File = SourceAudioFile.Substring(0, SourceAudioFile.ToLower().LastIndexOf(".wav")) + ".mp3";
             if (!File.Exists(Mp3File))
             {
                 if (b_ConvertMP3)
                 {
-                    Utils.ConvertAudioFile(SourceAudioFile, Mp3File, Utils.AudiofileTypes.MP3);
+                    Utils.ConvertAudioFile(SourceAudioFile, Mp3File, Utils.AudiofileTypes.mp3);
                 }
                 else
                 {
@@ -264,7 +264,7 @@ namespace ZalraNex
             }
 
             // Source transcription file name
-            string SourceTranscriptionFile = ProjectToExport.getTranscriptionPath(Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationDir), "Projects", ProjectToExport.ReferenceP, "FichiersTranscription"));
+            string SourceTranscriptionFile = ProjectToExport.getTranscriptionPath(Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Projects", ProjectToExport.ReferenceP, "FichiersTranscription"));
             if (SourceTranscriptionFile.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
             {
                 return false;

@@ -1,7 +1,7 @@
 using IxneVio;
 using PrilaDor;
 using PridaTec;
-using PridaTec.Parameter;
+using static PridaTec.Parameter;
 using System;
 using System.Threading;
 using System.IO;
@@ -22,7 +22,7 @@ namespace ZalraNex
 
             try
             {
-                new Parametres_Access().SelectValueFromKey(ParameterNames.DATABASE_VERSION);
+                new Parametres_Access().SelectValueFromKey(ParameterNames.DbVersion);
             }
             catch (Exception ex)
             {
@@ -58,7 +58,7 @@ namespace ZalraNex
         public string TestDirectoryRights()
         {
             string ErrorMessage = "";
-            string err = TestDirectory(Context.Current.Parameters(ApplicationParameters.ApplicationDir));
+            string err = TestDirectory(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath));
             if (err != null)
                 ErrorMessage += err;
             err = TestDirectory(Environment.CurrentDirectory);
@@ -75,7 +75,7 @@ namespace ZalraNex
         private string TestDirectory(string DirectoryPath)
         {
             string ErrorMessage = "";
-            string Filename = DirectoryPath + "\\" + Guid.NewGuid().ToString() + ".txt";
+            string Filename = Path.Combine(DirectoryPath, Guid.NewGuid().ToString() + ".txt");
             try
             {
                 File.CreateText(Filename).Close();
@@ -102,7 +102,7 @@ namespace ZalraNex
         {
             try
             {
-                StreamWriter file = new StreamWriter(Directory.GetCurrentDirectory() + "\\UpdateDB.log", AppendFile);
+                StreamWriter file = new StreamWriter(Path.Combine(Directory.GetCurrentDirectory(), "UpdateDB.log"), AppendFile);
                 file.WriteLine(String.Format("{0} : {1}", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss:fff"), Message));
                 file.Close();
             }
@@ -123,7 +123,7 @@ namespace ZalraNex
 
             while (!bFinish)
             {
-                slVersion = parAccess.SelectValueFromKey(ParameterNames.DATABASE_VERSION);
+                slVersion = parAccess.SelectValueFromKey(ParameterNames.DbVersion);
                 //test si la table Parametres existait
                 if (slVersion == null)
                 {
@@ -131,7 +131,7 @@ namespace ZalraNex
                     dataB.DatabaseMigration();
                     slVersion = "2.1.0.1";
                 }
-                slFilename = Directory.GetCurrentDirectory() + "\\updatedb_" + slVersion + ".sql";
+                slFilename = Path.Combine(Directory.GetCurrentDirectory(), "updatedb_" + slVersion + ".sql");
                 if (File.Exists(slFilename))
                 {
                     if (bFirst)
@@ -222,7 +222,7 @@ namespace ZalraNex
 
         private void DeleteTemporaryFiles()
         {
-            string strTempDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationDir), "TEMP");
+            string strTempDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "TEMP");
             if (strTempDirectory != null)
             {
                 if (Directory.Exists(strTempDirectory))

@@ -13,7 +13,8 @@ namespace PridaTec
     TranscriptionTerminee,
     CreationFusion,
     TransfertFTPAnnulé,
-    Maintenance
+    Maintenance,
+    EnIdentification
   }
 
   public class FichierAudio : BaseModel

@@ -57,7 +57,8 @@ namespace PridaTec
     {
       ApplicationFilesPath,
       URLServerUpdate,
-      URLServiceLicence
+      URLServiceLicence,
+      Cle_Licence
     }
 
     public enum ParameterCategories

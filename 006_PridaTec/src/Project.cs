@@ -16,7 +16,8 @@ namespace PridaTec
         FiabilisationEnAttente,
         FiabilisationEnCours,
         FiabilisationTerminee,
-        ASupprimer 
+        ASupprimer,
+        EnIdentification
     }
 
     public class Projet : BaseModel, IDataErrorInfo

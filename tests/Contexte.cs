@@ -42,12 +42,13 @@ namespace BackEnd.Tests
     }
 
     /// <summary>
-    /// Serveur de mise à jour de test : répond à /index.php sur 127.0.0.1
+    /// Serveur de mise à jour de test : sert sur 127.0.0.1 son dossier, qui tient index.php
     /// </summary>
     public class ServeurMiseAJour : IDisposable
     {
         private readonly HttpListener _ecoute = new HttpListener();
         public readonly string Adresse;
+        public readonly string Dossier = AvecBase.DossierTemporaire();
 
         public ServeurMiseAJour()
         {
@@ -56,6 +57,7 @@ namespace BackEnd.Tests
             int port = ((IPEndPoint)libre.LocalEndpoint).Port;
             libre.Stop();
             Adresse = "http://127.0.0.1:" + port + "/";
+            File.WriteAllText(Path.Combine(Dossier, "index.php"), "");
             _ecoute.Prefixes.Add(Adresse);
             _ecoute.Start();
             new Thread(() =>
@@ -65,8 +67,12 @@ namespace BackEnd.Tests
                     while (true)
                     {
                         HttpListenerContext requete = _ecoute.GetContext();
-                        requete.Response.StatusCode = requete.Request.Url.AbsolutePath == "/index.php" ? 200 : 404;
-                        requete.Response.Close();
+                        string fichier = Path.Combine(Dossier, requete.Request.Url.AbsolutePath.TrimStart('/'));
+                        requete.Response.StatusCode = File.Exists(fichier) ? 200 : 404;
+                        if (File.Exists(fichier))
+                            requete.Response.Close(File.ReadAllBytes(fichier), false);
+                        else
+                            requete.Response.Close();
                     }
                 }
                 catch { }

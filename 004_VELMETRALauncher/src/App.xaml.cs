@@ -8,7 +8,7 @@ using IxneVio;
 using ZalraNex;
 using PridaTec;
 using System.Management;
-using PridaTec.Parameter;
+using static PridaTec.Parameter;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using System.IO;
@@ -182,7 +182,7 @@ namespace VELMETRA_Launcher
 				    new ParameterController().Update(ApplicationParameters.URLServerUpdate, URLServerUpdate);
 				    
 				    Boolean IsConnected = false;
-				    string jetonCreationApp = Context.Current.CurrentLicence.donneJeton(ref IsConnected);
+				    string jetonCreationApp = Context.Current.CurrentLicence.donneJeton(out IsConnected);
 				    
 				    if(IsConnected){
 				        Context.Current.CurrentLicence.setProtocol(jetonCreationApp, this._ForceHTTPS.Value ? "https://" : "http://");
@@ -201,7 +201,7 @@ namespace VELMETRA_Launcher
 		    
 				NotifyUI.SendStringNotifyToUI(this._bgw, VELMETRA_Launcher.Ressources.Messages.CHARGEMENT_INIT_RECHERCHE_CNX_RESEAU);
 		    
-				if(Context.Current.isInternetConnected(ref erreurConnexion))
+				if(Context.Current.isInternetConnected(out erreurConnexion))
 				{
 					NotifyUI.SendStringNotifyToUI(this._bgw, VELMETRA_Launcher.Ressources.Messages.CHARGEMENT_CNX_RESEAU_TROUVE);
 		    
@@ -310,7 +310,7 @@ namespace VELMETRA_Launcher
 		private bool DossierParametrageValide()
 		{
 			bool bResultat = false;
-			var dossier = new DirectoryInfo(Context.Current.Parameters(ApplicationParameters.RepertoireDeBase));
+			var dossier = new DirectoryInfo(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath));
 			if (dossier.Exists)
 			{
 				foreach (DirectoryInfo d in dossier.GetDirectories())
@@ -323,7 +323,7 @@ namespace VELMETRA_Launcher
 				}
 				if (bResultat)
 				{
-					var di = new DirectoryInfo(System.IO.Path.Combine(Context.Current.Parameters(ApplicationParameters.RepertoireDeBase), "Projects"));
+					var di = new DirectoryInfo(System.IO.Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Projects"));
 					if (!di.Exists)
 					{
 						di.Create();
@@ -381,8 +381,8 @@ namespace VELMETRA_Launcher
 				}
 				if (Context.Current.CurrentContact != null)
 				{
-				    Utils.LogDebug("Contact found. ("+ZalraNex.Context.Current.CurrentContact.ContactID+")");
-					string jetonCreationApp = Context.Current.CurrentLicence.donneJeton(ref ok);
+				    Utils.LogDebug("Contact found. ("+ZalraNex.Context.Current.CurrentContact.CodeContact+")");
+					string jetonCreationApp = Context.Current.CurrentLicence.donneJeton(out ok);
 				    Utils.LogDebug("Token IsSet : " + ok);
                     
 					if (!ok)

@@ -386,6 +386,11 @@ namespace IxneVio
             catch { }
         }
 
+        public static void LogDebug(string Message)
+        {
+            Trace("Debug", Message);
+        }
+
         public static void writeLog(string s)
         {
             string m_source = "VELMETRA";

@@ -19,5 +19,10 @@ namespace VELMETRA_Launcher.Views
 		{
 			this.Close();
 		}
+
+		private void ValiderButton_Click(object sender, RoutedEventArgs e)
+		{
+			((ViewModels.InfosClientViewModel)this.DataContext).Valider();
+		}
 	}
 }

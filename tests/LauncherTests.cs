@@ -79,6 +79,15 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void IdentiteDuClientEnregistree()
+        {
+            bool reponse = false;
+            new VELMETRA_Launcher.ViewModels.InfosClientViewModel { CodeContact = "C7", Nom = "Martin", Prenom = "Paul", PosteTravail = "P7", ResponseHandler = r => reponse = r }.Valider();
+            Assert.True(reponse);
+            Assert.Equal("C7", new ContactController().getContact().CodeContact);
+        }
+
+        [Fact]
         public void ArgumentChiffre()
         {
             string chiffre = EncDec.Encrypt("10:30VELMETRA_2011_Launcher10:30", "VELMETRA_2011_Launcher");

@@ -169,6 +169,9 @@ namespace BackEnd.Tests
             Assert.Equal("CommandSQL non reconnue par VELMETRA", Assert.Throws<Exception>(() => db.ExecuteNonQuery()).Message);
             db.InitializeQuery("UPDATE [Inconnue] SET x=1");
             Assert.ThrowsAny<Exception>(() => db.ExecuteNonQuery());
+            System.IO.File.Delete(System.IO.Path.Combine(Dossier, "VELMETRA.db"));
+            db.InitializeQuery("DELETE FROM [Contact]");
+            Assert.Throws<System.IO.FileNotFoundException>(() => db.ExecuteNonQuery());
         }
     }
 }

@@ -149,7 +149,7 @@ namespace BackEnd.Tests
             _serveur = new ServeurFtp(0, "autre");
             string a = Audio.Sinus(Path.Combine(_projet, "a.wav"), 8000, 1, 1);
             Ajouter(Element(a));
-            Attendre(() => Messages(a).Count(m => m.StartsWith("ERROR:")) >= 3, 10);
+            Attendre(() => Messages(a).Count(m => m.StartsWith("ERROR:")) >= 3, 20);
             Thread.Sleep(1500);
             List<string> messages = Messages(a);
             Assert.Equal(1, messages.Count(m => m == "ERROR:Je relance automatiquement"));

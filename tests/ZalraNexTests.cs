@@ -346,6 +346,7 @@ namespace BackEnd.Tests
         public void ContexteProjetCourantEtFileAttente()
         {
             new ContactController().Insert(new Contact { CodeContact = "C1", Nom = "Martin", Prenom = "Paul", PosteTravail = "P1" });
+            typeof(SRAP).GetField("_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             NouveauContexte();
             Projet projet = Enregistrer(NouveauProjet("Courant"));
             FichierAudio fusion = Fichier("f.wav", projet.ReferenceP, FichierAudio.PISTE_VIRTUELLE);

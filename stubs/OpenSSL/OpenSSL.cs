@@ -192,4 +192,5 @@ namespace OpenSSL.X509
     }
 }
 
+// Crypto.cs importe OpenSSL.SSL sans rien y prendre : l'espace de noms doit seulement exister
 namespace OpenSSL.SSL { internal class Espace { } }

@@ -43,7 +43,11 @@ namespace SELLELIN.WS_FTP
 
         private static string Hote
         {
-            get { return Config("Hote") + (Config("Port") == null ? "" : ":" + Config("Port")); }
+            get
+            {
+                string port = Config("Port");
+                return Config("Hote") + (port == null ? "" : ":" + port);
+            }
         }
 
         public string donneMesIdentifiantsFTP(string jeton)

@@ -111,6 +111,9 @@ namespace BackEnd.Tests
             List<string> suite = Messages(a).Where(m => !m.StartsWith("FTP:Transfert FTP en cours")).Distinct().ToList();
             Assert.Equal(new[] { "FTP:Transfert FTP terminé", "SRAP:Transcription en cours", "FTP:Transcription Reçue" }, suite);
             Assert.Equal(new[] { 0f, 50f, 100f }, _evenements.Where(e => e.FileName == a && e.Categorie == "SRAP").Select(e => e.Pourcentage));
+            List<AvancementEventArgs> telechargement = _evenements.Where(e => e.FileName == a).SkipWhile(e => e.Categorie != "SRAP").Where(e => e.Message.StartsWith("Transfert FTP en cours")).ToList();
+            Assert.NotEmpty(telechargement);
+            Assert.All(telechargement, e => Assert.InRange(e.Pourcentage, 0f, 100f));
             Assert.NotEqual("", _evenements.First(e => e.FileName == a && e.Categorie == "SRAP").IdJob);
             AvancementEventArgs fini = SRAP.Instance.donneAvancement(a, Path.ChangeExtension(a, ".xml"), _ref, false, false, false);
             Assert.Equal("Transcription Reçue", fini.Message);

@@ -72,6 +72,7 @@ namespace BackEnd.Tests
             parametres.Delete("Essai");
             Assert.DoesNotContain(parametres.getParametersByCategory(Parameter.ParameterCategories.System), p => p.Key == "Essai");
             Assert.Contains(parametres.getParametersByCategory(Parameter.ParameterCategories.Color), p => p.Key == "HighScoreColor");
+            Assert.Equal(Parameter.ParameterCategories.Editor, parametres.getParametersByCategory(Parameter.ParameterCategories.Editor).Single(p => p.Key == "LoopingBackgroundColor").Category);
 
             parametres.Update(Parameter.ParameterNames.NbSeconceAvanceRapide, "7");
             Assert.Equal(7, parametres.NbSecondes_AvanceRapide);
@@ -116,9 +117,12 @@ namespace BackEnd.Tests
             Assert.Equal("1", projets.Save(copie, false, true));
             Assert.Equal("non comparé", projets.getProjectFromRef("1").CommentaireValidationP);
 
-            Enregistrer(NouveauProjet("Second", AvancementProjet.FiabilisationEnCours));
+            Projet second = Enregistrer(NouveauProjet("Second", AvancementProjet.FiabilisationEnCours));
+            second.AvancementP = AvancementProjet.EnIdentification;
+            projets.UpdateWithReferenceAvancement(second);
+            Assert.Equal(AvancementProjet.EnIdentification, projets.getProjectFromRef(second.ReferenceP).AvancementP);
             Assert.Equal(2, projets.getActiveProjects().Count);
-            Assert.Equal(1, projets.GetNbProjectByState(AvancementProjet.FiabilisationEnCours));
+            Assert.Equal(1, projets.GetNbProjectByState(AvancementProjet.EnIdentification));
         }
 
         [Fact]
@@ -197,6 +201,12 @@ namespace BackEnd.Tests
             Assert.Equal("J1", lu.IdJobFA);
             Assert.Equal(FichierAudio.PISTE_VIRTUELLE, lu.NumeroPiste);
             Assert.True(lu.InclureBondeSon && lu.TraitementAnnule && lu.TraitementEnErreur);
+            foreach (AvancementFichierAudio avancement in Enum.GetValues(typeof(AvancementFichierAudio)))
+            {
+                b.AvancementFA = avancement;
+                fichiers.UpdateProgress(b);
+                Assert.Equal(avancement, fichiers.getAudioFiles().Single(f => f.NomFA == "b.wav").AvancementFA);
+            }
 
             fichiers.Delete(b);
             fichiers.Delete("a.wav");
@@ -413,6 +423,14 @@ namespace BackEnd.Tests
             Assert.Equal(Path.Combine(transcriptions, "piste.xml"), Context.Current.CurrentTranscriptionPath);
             Assert.False(File.Exists(Path.Combine(transcriptions, projet.ReferenceP + "_ancienne.xml")));
             Assert.Equal(FichierAudio.PISTE_VIRTUELLE, new AudioFileController().getAudioFilesByProject(projet)[0].NumeroPiste);
+
+            // La transcription d'un autre projet que le projet courant
+            Projet autre = Enregistrer(NouveauProjet("Autre"));
+            Fichier("autre.wav", autre.ReferenceP);
+            string autres = DossierProjet(autre.ReferenceP, "FichiersTranscription");
+            File.WriteAllText(Path.Combine(autres, autre.ReferenceP + "_ancienne.xml"), Transcription.Replace("Martin", "Durand"));
+            Assert.Equal("Durand", new LocuteurController().getLocuteursByProject(autre.ReferenceP).Single(l => l.CodeSrap == "S1").Nom);
+            Assert.True(File.Exists(Path.Combine(autres, "autre.xml")));
         }
 
         [Fact]

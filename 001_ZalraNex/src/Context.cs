@@ -410,7 +410,7 @@ namespace ZalraNex{
                                 {
                                     System.IO.File.Move(files[0], filename);
                                 }
-                                return CurrentTranscriptionPath;
+                                return getTranscriptionPath(Projet);
                             }
                         }
                     }

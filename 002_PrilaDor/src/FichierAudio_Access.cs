@@ -77,6 +77,16 @@ namespace PrilaDor
                         FichierAudio.AvancementFA = AvancementFichierAudio.Maintenance;
                         break;
                     }
+                case "TransfertFTPAnnulé":
+                    {
+                        FichierAudio.AvancementFA = AvancementFichierAudio.TransfertFTPAnnulé;
+                        break;
+                    }
+                case "EnIdentification":
+                    {
+                        FichierAudio.AvancementFA = AvancementFichierAudio.EnIdentification;
+                        break;
+                    }
             }
 
             FichierAudio.IdJobFA = ConvertFromDBVal<string>(Element["IdJob"]);

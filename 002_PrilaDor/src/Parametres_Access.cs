@@ -62,6 +62,11 @@ namespace PrilaDor
                         Parameter.Category = Parameter.ParameterCategories.ValueParameters;
                         break;
                     }
+                case "Editor":
+                    {
+                        Parameter.Category = Parameter.ParameterCategories.Editor;
+                        break;
+                    }
             }
             return Parameter;
         }

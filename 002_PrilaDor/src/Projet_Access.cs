@@ -66,6 +66,10 @@ namespace PrilaDor
                     createdProject.AvancementP = AvancementProjet.ASupprimer;
                     break;
 
+                case ("EnIdentification"):
+                    createdProject.AvancementP = AvancementProjet.EnIdentification;
+                    break;
+
                 default:
                     throw (new System.Exception("Avancement non géré par l'application"));
             }

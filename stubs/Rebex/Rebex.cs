@@ -139,9 +139,20 @@ namespace Rebex.Net
             return Verifie(status, remotePath, envoye);
         }
 
+        // Écrit dans le fichier au fil du transfert : une progression ne compte que des octets déjà écrits
         public long GetFile(string remotePath, string localPath)
         {
-            return Verifie(_client.DownloadFile(localPath, remotePath, FtpLocalExists.Overwrite, FtpVerify.None, Progression(localPath)), remotePath, new FileInfo(localPath).Length);
+            Action<FtpProgress> progression = Progression(localPath);
+            using (FileStream local = new FileStream(localPath, FileMode.Create, FileAccess.Write, FileShare.Read))
+            {
+                bool recu = _client.DownloadStream(local, remotePath, 0, p =>
+                {
+                    local.Flush();
+                    if (local.Length > 0)
+                        progression(p);
+                });
+                return Verifie(recu ? FtpStatus.Success : FtpStatus.Failed, remotePath, local.Length);
+            }
         }
 
         public void Abort()

@@ -9,14 +9,14 @@ namespace BackEnd.Tests
     /// </summary>
     public static class Audio
     {
-        public static string Sinus(string fichier, int frequence = 44100, int voies = 2, double secondes = 2)
+        public static string Sinus(string fichier, int frequence = 44100, int voies = 2, double secondes = 2, double amplitude = 0.5)
         {
             using (WaveFileWriter writer = new WaveFileWriter(fichier, new WaveFormat(frequence, 16, voies)))
             {
                 int total = (int)(frequence * secondes);
                 for (int i = 0; i < total; i++)
                     for (int v = 0; v < voies; v++)
-                        writer.WriteSample((float)(0.5 * Math.Sin(2 * Math.PI * 440 * i / frequence)));
+                        writer.WriteSample((float)(amplitude * Math.Sin(2 * Math.PI * 440 * i / frequence)));
             }
             return fichier;
         }

@@ -19,7 +19,6 @@ namespace BackEnd.Tests
         {
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("fr-FR");
             System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture;
-            Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
             NouvelleBase(Path.Combine(Dossier, "VELMETRA.db"));
         }
 

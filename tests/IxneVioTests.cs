@@ -14,11 +14,6 @@ namespace BackEnd.Tests
     {
         private readonly string _dossier = AvecBase.DossierTemporaire();
 
-        public IxneVioTests()
-        {
-            Environment.SetEnvironmentVariable("TEMP", _dossier);
-        }
-
         [Fact]
         public void ZipEtLesDeuxFormesDUnzip()
         {
@@ -65,7 +60,7 @@ namespace BackEnd.Tests
         [Fact]
         public void TestAudioFileEtSesDrapeaux()
         {
-            string source = Audio.Sinus(Path.Combine(_dossier, "source.wav"), 22050, 1, 1);
+            string source = Audio.Sinus(Path.Combine(_dossier, "source.wav"), 22050, 1, 1, 0.002);
             bool erreur;
             StringBuilder journal;
             FormatAudio format = Utils.TestAudioFile(source, out erreur, out journal);
@@ -76,7 +71,10 @@ namespace BackEnd.Tests
             Assert.True(format.bFaible);
             Assert.False(format.bSature);
             Assert.False(format.bBruit);
-            Assert.True(File.Exists(Path.Combine(_dossier, "temp.wav")));
+
+            FormatAudio fort = Utils.TestAudioFile(Audio.Sinus(Path.Combine(_dossier, "fort.wav"), 22050, 1, 1, 1), out erreur, out journal);
+            Assert.True(fort.bSature);
+            Assert.False(fort.bFaible);
         }
 
         [Fact]
@@ -99,11 +97,11 @@ namespace BackEnd.Tests
             Assert.Equal("Vous devez sélectionner au moins 2 fichiers à concaténer", refus.Message);
         }
 
-        private static string Transcription(string debut, string suite, int score)
+        private static string Transcription(string debut, string suite, int score, int scoreFin = 1)
         {
             return "<html><body><input type=\"hidden\" startTime=\"" + debut + "\">"
                 + "<sync startTime=\"" + debut + "\"></sync><span locuteur=\"S1\"><a timeStart=\"" + debut + "\" length=\"1\" score=\"" + score + "\">mot" + debut + "</a></span>"
-                + "<sync startTime=\"" + suite + "\"></sync><span locuteur=\"S2\"><a timeStart=\"" + suite + "\" length=\"1\" score=\"1\">fin" + debut + "</a></span></body></html>";
+                + "<sync startTime=\"" + suite + "\"></sync><span locuteur=\"S2\"><a timeStart=\"" + suite + "\" length=\"1\" score=\"" + scoreFin + "\">fin" + debut + "</a></span></body></html>";
         }
 
         [Fact]
@@ -115,18 +113,22 @@ namespace BackEnd.Tests
             {
                 File.WriteAllText(Path.Combine(_dossier, "un.html"), Transcription("0", "5", 2), Encoding.GetEncoding("ISO-8859-1"));
                 File.WriteAllText(Path.Combine(_dossier, "deux.html"), Transcription("10", "15", 1), Encoding.GetEncoding("ISO-8859-1"));
+                File.WriteAllText(Path.Combine(_dossier, "trois.html"), Transcription("0", "5", 1, 2), Encoding.GetEncoding("ISO-8859-1"));
                 Audio.Sinus(Path.Combine(_dossier, "deux.wav"), 8000, 1, 1);
                 Utils.ZipFiles(Path.Combine(_dossier, "deux.zip"), Path.Combine(_dossier, "deux.html"), Path.Combine(_dossier, "deux.wav"));
                 string sortie = Path.Combine(_dossier, "fusion");
                 Directory.CreateDirectory(sortie);
 
-                Utils.MergeCorrections(new List<FileInfo> { new FileInfo(Path.Combine(_dossier, "deux.zip")), new FileInfo(Path.Combine(_dossier, "un.html")) }, sortie, "Fusion");
+                Utils.MergeCorrections(new List<FileInfo> { new FileInfo(Path.Combine(_dossier, "deux.zip")), new FileInfo(Path.Combine(_dossier, "un.html")), new FileInfo(Path.Combine(_dossier, "trois.html")) }, sortie, "Fusion");
 
                 string html = File.ReadAllText(Path.Combine(sortie, "Fusion.html"));
                 Assert.StartsWith("<body style='font-family:Arial;font-size:10pt;'>", html);
                 Assert.True(html.IndexOf("mot0") < html.IndexOf("fin0") && html.IndexOf("fin0") < html.IndexOf("mot10") && html.IndexOf("mot10") < html.IndexOf("fin10"));
                 Assert.Contains("locuteur=\"S11\"", html);
                 Assert.Contains("locuteur=\"S21\"", html);
+                // la correction du dernier segment de trois.html l'emporte, son locuteur renuméroté
+                Assert.Contains("locuteur=\"S32\"", html);
+                Assert.DoesNotContain("locuteur=\"S22\"", html);
                 ArrayList contenu;
                 Utils.Unzip(Path.Combine(sortie, "Fusion.zip"), Path.Combine(_dossier, "verif"), 0, out contenu);
                 Assert.Equal(new[] { "0Fusion.html", "00deux.wav" }, contenu.Cast<string>().Select(Path.GetFileName));

@@ -1,3 +1,6 @@
+using System;
+using NAudio.Wave;
+
 namespace IxneVio
 {
     /// <summary>
@@ -15,5 +18,23 @@ namespace IxneVio
         public float LeftMaxVolume { get; private set; }
 
         public float RightMaxVolume { get; private set; }
+
+        /// <summary>
+        /// Reçoit un échantillon lu (évènement Sample de WaveChannel32) et garde les maximums de la fenêtre
+        /// </summary>
+        public void Add(object sender, SampleEventArgs e)
+        {
+            LeftMaxVolume = Math.Max(LeftMaxVolume, Math.Abs(e.Left));
+            RightMaxVolume = Math.Max(RightMaxVolume, Math.Abs(e.Right));
+        }
+
+        /// <summary>
+        /// Commence une nouvelle fenêtre
+        /// </summary>
+        public void Clear()
+        {
+            LeftMaxVolume = 0;
+            RightMaxVolume = 0;
+        }
     }
 }

@@ -441,7 +441,7 @@ namespace IxneVio
         public static FormatAudio TestAudioFile(string FileFullName, out bool isError, out StringBuilder SBLog)
         {
             // On converti le fichier en Wav 16kh pour le tester
-            string OutputFileName = getUniqueFilename(System.Environment.GetEnvironmentVariable("TEMP"), "temp", ".wav");
+            string OutputFileName = getUniqueFilename(Path.GetTempPath(), "temp", ".wav");
 
             _Retour = ExecuteCommandSyncWithInfos("ffmpeg", "-i \"" + FileFullName + "\" -acodec pcm_s16le -ar 16000 -ac 1 -ss 00:00:00 -t 00:10:00 \"" + OutputFileName + "\"", out isError, out SBLog, true);
             new WaveFileReader(OutputFileName);
@@ -455,6 +455,7 @@ namespace IxneVio
             int bufferLength = (int)((20 / audioFileReader.TotalTime.TotalMilliseconds) * audioFileReader.Length);
             byte[] readBuffer = new byte[bufferLength];
             max = new SampleAggregator(bufferLength);
+            audioFileReader.Sample += max.Add;
 
 
             List<float> listePeak = new List<float>();
@@ -463,6 +464,7 @@ namespace IxneVio
 
             while (audioFileReader.CanRead && (audioFileReader.Position < audioFileReader.Length))
             {
+                max.Clear();
                 audioFileReader.Read(readBuffer, 0, readBuffer.Length);
                 audioFileReader.Seek(readBuffer.Length, SeekOrigin.Current);
 
@@ -640,8 +642,10 @@ namespace IxneVio
                     string texteSeg = strBody.Substring(indexDebut, indexFin - indexDebut);
                     if (firstInput != null && listeSync.Count == 1)
                         texteSeg = firstInput.outerHTML + texteSeg;
+                    texteSeg = Regex.Replace(texteSeg, "locuteur=\"S([^\"]+)\"", "locuteur=\"S" + numFichier.ToString() + "$1\"", RegexOptions.IgnoreCase);
                     Seg lastSeg = new Seg(ConversionStringToFloat(lastStart), max, texteSeg);
                     mesSegments.Add(lastSeg);
+                    lastSeg.nbCorrectedWords = compteur;
                 }
                 numFichier++;
                 #endregion

@@ -123,6 +123,12 @@ namespace BackEnd.Tests
             Assert.Equal(AvancementProjet.EnIdentification, projets.getProjectFromRef(second.ReferenceP).AvancementP);
             Assert.Equal(2, projets.getActiveProjects().Count);
             Assert.Equal(1, projets.GetNbProjectByState(AvancementProjet.EnIdentification));
+            // Un projet autre que le projet courant est comparé à sa propre ligne
+            Projet copieSecond = projets.getProjectFromRef(second.ReferenceP);
+            Assert.Null(projets.Save(copieSecond, false));
+            Context.Current.CurrentProject = null;
+            copieSecond.DescriptionP = "changée aussi";
+            Assert.Equal(second.ReferenceP, projets.Save(copieSecond, false));
         }
 
         [Fact]
@@ -276,12 +282,13 @@ namespace BackEnd.Tests
             Environment.CurrentDirectory = DossierTemporaire();
             try
             {
-                File.WriteAllText("updatedb_2.2.0.0.sql", "CREATE TABLE [Extra] (x int)\nSQLEND\nUPDATE [Inconnue] SET x=1\nSQLEND\nUPDATE [Parametres] SET paramValue='2.3.0.0' WHERE paramKey='DbVersion'\nSQLEND\n");
-                File.WriteAllText("updatedb_2.3.0.0.sql", "INSERT INTO [Parametres] (paramKey, paramValue, paramCategory) VALUES ('Passage', '1', 'System')SQLEND");
+                File.WriteAllText("updatedb_2.2.0.0.sql", "CREATE TABLE [Extra] (x int)\nSQLEND\nUPDATE [Parametres] SET paramValue='2.3.0.0' WHERE paramKey='DbVersion'\nSQLEND\n");
+                File.WriteAllText("updatedb_2.3.0.0.sql", "INSERT INTO [Parametres] (paramKey, paramValue, paramCategory) VALUES ('Passage', '1', 'System')SQLEND\nUPDATE [Inconnue] SET x=1\nSQLEND\nINSERT INTO [Parametres] (paramKey, paramValue, paramCategory) VALUES ('Apres', '1', 'System')SQLEND");
                 new SystemController().VerifDatabaseVersion();
                 Parametres_Access parametres = new Parametres_Access();
                 Assert.Equal("2.3.0.0", parametres.SelectValueFromKey(Parameter.ParameterNames.DbVersion));
                 Assert.Single(parametres.selectParamsByCategory(Parameter.ParameterCategories.System), p => p.Key == "Passage");
+                Assert.DoesNotContain(parametres.selectParamsByCategory(Parameter.ParameterCategories.System), p => p.Key == "Apres");
                 Assert.Contains("ERROR", File.ReadAllText("UpdateDB.log"));
                 DataBase extra = new DataBase();
                 extra.InitializeQuery("SELECT COUNT(*) FROM [Extra]");
@@ -339,6 +346,9 @@ namespace BackEnd.Tests
                 Projet actif = Enregistrer(NouveauProjet("Actif"));
                 Fichier("q.wav", actif.ReferenceP);
                 File.WriteAllText(Path.Combine(DossierProjet(actif.ReferenceP, "FichiersAudio"), "q.wav"), "");
+                Fichier("p.mp3", actif.ReferenceP);
+                File.WriteAllText(Path.Combine(DossierProjet(actif.ReferenceP, "FichiersAudio"), "p.mp3"), "");
+                File.Delete("trace.log");
                 Enregistrer(NouveauProjet("Ancien", AvancementProjet.ASupprimer, "01/02/2020 10:00:00"));
                 Context.Current.ProjectList = new List<Projet>();
 
@@ -349,6 +359,9 @@ namespace BackEnd.Tests
                 Assert.Empty(Directory.GetFiles(Path.Combine(Projets, "TEMP")));
                 Assert.Equal(0, new ProjectController().GetNbProjectByState(AvancementProjet.ASupprimer));
                 Assert.Equal(0, Context.Current.NbQueueFile);
+                string trace = File.ReadAllText("trace.log");
+                Assert.Contains("p.mp3 : " + Licence.MESSAGE_REFUS, trace);
+                Assert.Contains("q.wav : " + Licence.MESSAGE_REFUS, trace);
             }
         }
 

@@ -99,7 +99,7 @@ namespace ZalraNex
                         PathAudioFile = System.IO.Path.Combine(PathProject, "FichiersAudio", CurrentAudioFile.NomFA);
                         PathTranscriptionFile = System.IO.Path.Combine(PathProject, "FichiersTranscription", CurrentAudioFile.NomFA);
                         //retirer l'extension du fichier audio
-                        PathTranscriptionFile = PathTranscriptionFile.Substring(0, PathTranscriptionFile.ToLower().LastIndexOf(".wav")) + ".xml";
+                        PathTranscriptionFile = System.IO.Path.ChangeExtension(PathTranscriptionFile, ".xml");
 
                         MailDestinataire = ProjInQueue.MailAlertePrincipalP;
                         if (MailDestinataire.Length > 0)
@@ -110,6 +110,8 @@ namespace ZalraNex
                         if (System.IO.File.Exists(PathAudioFile))
                         {
                             Context.Current.QueueFile(PathAudioFile, ProjInQueue.ReferenceP, PathTranscriptionFile, MailDestinataire, ProjInQueue.TitreP, ProjInQueue.EstSecuriseP, out ErrorMessage);
+                            if (!string.IsNullOrEmpty(ErrorMessage))
+                                IxneVio.Utils.Trace("InitQueueFiles", CurrentAudioFile.NomFA + " : " + ErrorMessage);
                         }
                     }
                 }

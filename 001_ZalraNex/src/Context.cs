@@ -403,7 +403,7 @@ namespace ZalraNex{
                                 new AudioFileController().UpdateNumeroDePiste(FichierAudio);
 
                                 //retirer l'extension du fichier audio
-                                newfilename = newfilename.Substring(0, newfilename.ToLower().LastIndexOf(".wav")) + ".xml";
+                                newfilename = System.IO.Path.ChangeExtension(newfilename, ".xml");
 
                                 string filename = System.IO.Path.Combine(dirTranscriptions, newfilename);
                                 if (!System.IO.File.Exists(filename))
@@ -448,8 +448,8 @@ namespace ZalraNex{
                 string Server = GetUpdateServer();
                 try
                 {
-                    System.Net.WebClient client = new System.Net.WebClient();
-                    client.DownloadString("http://" + (Server=="" ? Context.Current.Parameters(Parameter.ApplicationParameters.URLServerUpdate) : Server) + "/index.php");
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                        client.DownloadString("http://" + (Server=="" ? Context.Current.Parameters(Parameter.ApplicationParameters.URLServerUpdate) : Server) + "/index.php");
                     _isInternetConnected = true;
                 }
                 catch (Exception ex)

@@ -36,8 +36,8 @@ namespace ZalraNex
 
         private bool HasBeenChanged(Projet ProjectToSave)
         {
-            Projet ProjectFromReference = new ProjectController().getProjectFromRef(Context.Current.CurrentProject.ReferenceP);
-            if (ProjectFromReference.DernierePositionLecture.ToString() != ProjectToSave.DernierePositionLecture.ToString())
+            Projet ProjectFromReference = new ProjectController().getProjectFromRef(ProjectToSave.ReferenceP);
+            if (ProjectFromReference == null || ProjectFromReference.DernierePositionLecture.ToString() != ProjectToSave.DernierePositionLecture.ToString())
                 return true;
             else if (ProjectFromReference.DescriptionP != ProjectToSave.DescriptionP)
                 return true;
@@ -250,7 +250,7 @@ namespace ZalraNex
             // Source audiofile name
             string ProjectDirectory = Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Projects", ProjectToExport.ReferenceP);
             string SourceAudioFile = Path.Combine(ProjectDirectory, "FichiersAudio", ProjectToExport.FusionFile.NomFA);
-            string Mp3File = SourceAudioFile.Substring(0, SourceAudioFile.ToLower().LastIndexOf(".wav")) + ".mp3";
+            string Mp3File = Path.ChangeExtension(SourceAudioFile, ".mp3");
             if (!File.Exists(Mp3File))
             {
                 if (b_ConvertMP3)

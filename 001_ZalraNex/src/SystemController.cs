@@ -185,6 +185,7 @@ namespace ZalraNex
                         catch (Exception ex)
                         {
                             Log("ERROR => " + ex.Message, true);
+                            bErrorsFound = true;
                         }
                     }
                 }

@@ -100,14 +100,14 @@ namespace PridaTec
                 string theFile;
                 string transmFileName = FusionFile.NomFA;
                 
-                string fullPathHTML = transmFileName.Substring(0, transmFileName.ToLower().LastIndexOf(".wav")) + ".html";
+                string fullPathHTML = Path.ChangeExtension(transmFileName, ".html");
                 if (File.Exists(Path.Combine(ProjectTranscriptionPath, fullPathHTML)))
                 {
                     transmFileName = fullPathHTML;
                 }
                 else
                 {
-                    transmFileName = transmFileName.Substring(0, transmFileName.ToLower().LastIndexOf(".wav")) + ".xml";
+                    transmFileName = Path.ChangeExtension(transmFileName, ".xml");
                 }
                 theFile = Path.Combine(ProjectTranscriptionPath, transmFileName);
 

@@ -85,6 +85,8 @@ namespace BackEnd.Tests
             projet.MailAlerteSecondaireP = "";
             Assert.Equal("", projet["MailAlertePrincipalP"]);
             Assert.Equal("", projet["MailAlerteSecondaireP"]);
+            projet.MailAlerteSecondaireP = null;
+            Assert.Equal("", projet["MailAlerteSecondaireP"]);
             Assert.Equal("", projet.Error);
         }
 
@@ -102,6 +104,7 @@ namespace BackEnd.Tests
             Assert.Equal(new[] { "S2", "S10" }, projet.AllLocuteurs.Where(l => l.EstDansXML).Select(l => l.NomPrenomL));
             projet.AllLocuteurs.Add(new Locuteur { NomL = "", PrenomL = "", NomAffecteSrap = "S3", EstDansXML = false });
             projet.AllLocuteurs.Add(new Locuteur { NomL = "", PrenomL = "", NomAffecteSrap = "S4", EstDansXML = true });
+            projet.AllLocuteurs.Add(new Locuteur { EstDansXML = true });
             Assert.Equal(new[] { "Martin Paul", "Présidente", "S3" }, projet.NamedLocuteurs.Select(l => l.NomPrenomL).OrderBy(n => n));
 
             Assert.Equal("Mademoiselle", Locuteur.Convert.ToString(Locuteur.Civilites.Mademoiselle));
@@ -120,6 +123,11 @@ namespace BackEnd.Tests
             ValidateXML validation = new ValidateXML();
             Assert.False(validation.Validate(Path.Combine(dossier, "casse.xml")));
             Assert.NotEmpty(validation.GetErrors());
+            Assert.True(validation.Validate(Path.Combine(dossier, "bon.xml")));
+            Assert.Empty(validation.GetErrors());
+            File.WriteAllText(Path.Combine(dossier, "trans.xsd"), "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"><xs:element name=\"Trans\"><xs:complexType><xs:sequence><xs:element name=\"Episode\"/></xs:sequence></xs:complexType></xs:element></xs:schema>");
+            File.WriteAllText(Path.Combine(dossier, "hors-schema.xml"), "<Trans xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:noNamespaceSchemaLocation=\"trans.xsd\"><Section/></Trans>");
+            Assert.False(validation.Validate(Path.Combine(dossier, "hors-schema.xml")));
         }
     }
 }

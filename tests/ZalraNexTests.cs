@@ -104,6 +104,8 @@ namespace BackEnd.Tests
             Assert.Equal("Veuillez respecter le format suivant « xxx@xxx.xx ».", Assert.Throws<Exception>(() => projets.Save(alerte, true)).Message);
             alerte.MailAlerteSecondaireP = "";
             Assert.True(projets.IsProjectValide(alerte));
+            alerte.MailAlerteSecondaireP = null;
+            Assert.True(projets.IsProjectValide(alerte));
             Assert.False(projets.IsProjectValide(null));
 
             Context.Current.CurrentProject = projets.getProjectFromRef("1");

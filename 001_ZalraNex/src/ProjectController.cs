@@ -237,7 +237,7 @@ namespace ZalraNex
                     {
                         throw new Exception("Zone de saisie obligatoire");
                     }
-                    if (!Utils.CheckMailAddress(ProjectToValidate.MailAlertePrincipalP) || (ProjectToValidate.MailAlerteSecondaireP != "" && !Utils.CheckMailAddress(ProjectToValidate.MailAlerteSecondaireP)))
+                    if (!Utils.CheckMailAddress(ProjectToValidate.MailAlertePrincipalP) || (!string.IsNullOrEmpty(ProjectToValidate.MailAlerteSecondaireP) && !Utils.CheckMailAddress(ProjectToValidate.MailAlerteSecondaireP)))
                     {
                         throw new Exception("Veuillez respecter le format suivant « xxx@xxx.xx ».");
                     }

@@ -8,8 +8,8 @@ namespace PridaTec
     {
         public int Compare(Locuteur x, Locuteur y)
         {
-            String XStr = x.NomPrenomL;
-            String YStr = y.NomPrenomL;
+            String XStr = x.NomPrenomL ?? "";
+            String YStr = y.NomPrenomL ?? "";
 
             Match theMatchX = Regex.Match(XStr, @"S([0-9]+)");
             Match theMatchY = Regex.Match(YStr, @"S([0-9]+)");
@@ -19,7 +19,7 @@ namespace PridaTec
                 int numberY = Int32.Parse(theMatchY.Groups[1].Value);
                 return numberX.CompareTo(numberY);
             }
-            return x.NomPrenomL.CompareTo(y.NomPrenomL);
+            return XStr.CompareTo(YStr);
         }
 
     }

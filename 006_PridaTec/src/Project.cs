@@ -222,7 +222,7 @@ namespace PridaTec
             {
                 try
                 {
-                    return Convert.ToDateTime(DateModificationP);
+                    return DateModificationP == null ? (DateTime?)null : Convert.ToDateTime(DateModificationP);
                 }
                 catch
                 {
@@ -503,7 +503,7 @@ namespace PridaTec
                         }
                         break;
                     case "MailAlerteSecondaireP":
-                        if (this.OptionMailAlerteP && (this.MailAlerteSecondaireP != ""))
+                        if (this.OptionMailAlerteP && !string.IsNullOrEmpty(this.MailAlerteSecondaireP))
                         {
                             if (!IxneVio.Utils.CheckMailAddress(this.MailAlerteSecondaireP))
                             {

@@ -7,9 +7,9 @@ namespace PridaTec
 {
     public class ValidateXML
     {
-        private static ArrayList errors = new ArrayList();
+        private ArrayList errors = new ArrayList();
         private string fileName;
-        private static bool bValid;
+        private bool bValid;
 
         public ValidateXML(string fileName)
         {
@@ -31,10 +31,13 @@ namespace PridaTec
         public bool Validate(string fileName)
         {
             XmlReader r = null;
+            bValid = true;
+            errors.Clear();
             try
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.ValidationType = ValidationType.Schema;
+                settings.ValidationFlags |= XmlSchemaValidationFlags.ProcessSchemaLocation | XmlSchemaValidationFlags.ProcessInlineSchema;
                 settings.ValidationEventHandler +=
                     new ValidationEventHandler(this.ValidationCallBack);
                 r = XmlReader.Create(fileName, settings);

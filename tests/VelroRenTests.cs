@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using PridaTec;
 using VelroRen;
 using Xunit;
@@ -53,6 +57,40 @@ namespace BackEnd.Tests
             Assert.False(resultats[4].Success);
             Assert.False(resultats[5].Success);
             Assert.StartsWith("Erreur d'écriture dans le répertoire", resultats[5].ReturnedMessage);
+        }
+
+        [Fact]
+        public void FenetreDeDiagnostic()
+        {
+            Process xvfb = null;
+            if (Environment.GetEnvironmentVariable("DISPLAY") == null)
+            {
+                xvfb = Process.Start("Xvfb", ":97 -screen 0 1024x768x24");
+                Thread.Sleep(1000);
+                Environment.SetEnvironmentVariable("DISPLAY", ":97");
+            }
+            try
+            {
+                new ParameterController().Update(Parameter.ApplicationParameters.URLServerUpdate, "http://127.0.0.1:1/");
+                Control.CheckForIllegalCrossThreadCalls = true;
+                F_Main fenetre = new F_Main();
+                Button lancer = (Button)fenetre.Controls.Find("B_RUN", true)[0];
+                Control texte = fenetre.Controls.Find("TB_RESULT", true)[0];
+                string resultat = null;
+                fenetre.Shown += (sender, e) => lancer.PerformClick();
+                lancer.EnabledChanged += (sender, e) => { if (lancer.Enabled) { resultat = texte.Text; fenetre.Close(); } };
+                Thread ui = new Thread(() => Application.Run(fenetre));
+                ui.Start();
+                // Le bouton revient quand les six vérifications ont mis leur image, depuis le fil de la fenêtre
+                Assert.True(ui.Join(60000));
+                Assert.Contains("ERREUR : Téléchargement impossible", resultat);
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+                if (xvfb != null)
+                    xvfb.Kill();
+            }
         }
 
         private static void ServeurAbsentEtBaseSansParametres()

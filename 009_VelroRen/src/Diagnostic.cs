@@ -210,12 +210,14 @@ namespace VelroRen
 				IPAddress[] oDNS = Dns.GetHostAddresses(VELMETRAAdress);
 				IPAddress oIP = oDNS[0];
 
-				Socket sockCheckFTPIsOpen = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-				sockCheckFTPIsOpen.Connect(oIP, portNumber);
+				using (Socket sockCheckFTPIsOpen = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+				{
+					sockCheckFTPIsOpen.Connect(oIP, portNumber);
 
-				bRes = sockCheckFTPIsOpen.Connected;
+					bRes = sockCheckFTPIsOpen.Connected;
 
-				sockCheckFTPIsOpen.Close();
+					sockCheckFTPIsOpen.Close();
+				}
 			}
 			catch (SocketException ex)
 			{

@@ -117,13 +117,13 @@ namespace VelroRen
 
             if (e.Success)
             {
-                oPicture.Image = Resources.Success;
+                this.Invoke((MethodInvoker)delegate { oPicture.Image = Resources.Success; });
 
                 this.Invoke(new AppendMessage(AppendTextboxMessage), new Object[] { "OK !" + (e.ReturnedMessage != null && e.ReturnedMessage != "" ? "\r\n    => " + e.ReturnedMessage : ""), false, true }); 
             }
             else
             {
-                oPicture.Image = Resources.failure;
+                this.Invoke((MethodInvoker)delegate { oPicture.Image = Resources.failure; });
                 this.Invoke(new AppendMessage(AppendTextboxMessage), new Object[] { "NOK !", false, true }); 
                 this.Invoke(new AppendMessage(AppendTextboxMessage), new Object[] { "ERREUR : " + e.ReturnedMessage, true, false });
             }

@@ -173,10 +173,17 @@ namespace BackEnd.Tests
             Assert.Contains("FTP:Reprise transfert FTP", Messages(r));
             Assert.Equal(contenu, File.ReadAllBytes(Path.Combine(_serveur.Dossier, _ref, "r.wav")));
 
+            // Fichier déjà entier sur le serveur : rien à reprendre, le fichier local n'est plus tenu
+            string entier = Audio.Sinus(Path.Combine(_projet, "entier.wav"), 8000, 1, 1);
+            File.Copy(entier, Path.Combine(_serveur.Dossier, _ref, "entier.wav"));
+            Ajouter(Element(entier));
+            Attendre(() => Messages(entier).Contains("FTP:Transcription Reçue"));
+            using (File.Open(entier, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+
             string converti = Audio.Sinus(Path.Combine(_projet, "c.wav"), 8000, 1, 1);
             string original = Audio.Sinus(Path.Combine(_projet, "original.wav"), 22050, 2, 1);
             Ajouter(Element(converti, original));
-            Attendre(() => File.Exists(Path.ChangeExtension(converti, ".xml")));
+            Attendre(() => Messages(converti).Contains("FTP:Transcription Reçue"));
             Assert.True(File.Exists(Path.Combine(_serveur.Dossier, _ref, "original.wav")));
             Assert.False(File.Exists(Path.Combine(_serveur.Dossier, _ref, "c.wav")));
             Assert.Equal("original.wav", XmlRacine(Path.ChangeExtension(converti, ".xml")).GetAttribute("audio_filename"));

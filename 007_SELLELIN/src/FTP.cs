@@ -283,6 +283,7 @@ namespace SELLELIN
                         // Put the specified stream to the server 
                         _ftpClientFTP.PutFile(localInput, FTPRemoteName, _remoteOffset, -1);
                         _remoteOffset = 0;
+                        localInput.Close();
                         localInput = null;
                     }
                 }
@@ -304,6 +305,10 @@ namespace SELLELIN
             finally
             {
                 // check if there is something to close 
+                if (localInput != null)
+                {
+                    localInput.Close();
+                }
                 if (_ftpClientFTP != null  && _ftpClientFTP.GetConnectionState().Connected)
                 {
                    _ftpClientFTP.Disconnect();
@@ -350,6 +355,10 @@ namespace SELLELIN
             }
             catch (Exception exception)
             {
+                if (_ftpClientFTP != null && _ftpClientFTP.GetConnectionState().Connected)
+                {
+                    _ftpClientFTP.Disconnect();
+                }
                 genereUnEvenementAvancement("Receiving transcription..." + exception.Message , 0, _elem, "ERROR");
             }
     
@@ -421,8 +430,9 @@ namespace SELLELIN
                     try
                     {
                             doc.Load(localPath);
-                    } catch
+                    } catch (Exception exception)
                     {
+                        genereUnEvenementAvancement("Receiving transcription..." + exception.Message, 0, _elem, "ERROR");
                         return;
                     }
                 }

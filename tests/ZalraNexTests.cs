@@ -313,7 +313,7 @@ namespace BackEnd.Tests
                 Microsoft.Data.Sqlite.SqliteCommand cmd = con.CreateCommand();
                 cmd.CommandText = "CREATE TABLE PARAMETRES (paramKey, paramValue, paramCategory); INSERT INTO PARAMETRES VALUES ('DbVersion', '2.1.0.1', 'System'), ('MinWidth', '800', 'ValueParameters'), ('TempPath', 'x', 'System');"
                     + "CREATE TABLE Contact (CodeContact, Nom, Prenom, PosteTravail); INSERT INTO Contact VALUES ('C9', 'D''Arc', 'Jeanne', 'P9');"
-                    + "CREATE TABLE FichierAudio (x); CREATE TABLE FichierTranscription (x); CREATE TABLE Fusion (x); CREATE TABLE Locuteur (x); CREATE TABLE Projet (x);";
+                    + "CREATE TABLE FichierAudio (x); CREATE TABLE FichierTranscription (Nom, ReferenceProjet, IdJob, Avancement, Final); INSERT INTO FichierTranscription VALUES ('t.xml', '1', 'J1', 'Fini', NULL); CREATE TABLE Fusion (x); CREATE TABLE Locuteur (x); CREATE TABLE Projet (x);";
                 cmd.ExecuteNonQuery();
             }
             DataBase nouvelle = new DataBase();
@@ -330,6 +330,8 @@ namespace BackEnd.Tests
                 Assert.Equal("C:\\VELMETRA", parametres.SelectValueFromKey(Parameter.ApplicationParameters.ApplicationFilesPath));
                 Assert.DoesNotContain(parametres.selectParamsByCategory(Parameter.ParameterCategories.System), p => p.Key == "TempPath");
                 Assert.Equal("D'Arc", new ContactController().getContact().Nom);
+                nouvelle.InitializeQuery("SELECT COUNT(*) FROM [FichierTranscription] WHERE Final IS NULL AND Nom='t.xml'");
+                Assert.Equal(1, Convert.ToInt32(nouvelle.ExecuteScalar()));
             }
             finally
             {

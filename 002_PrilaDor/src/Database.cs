@@ -206,7 +206,7 @@ namespace PrilaDor
             {
                 Parameters[Index].Value = Parameters[Index].Value.ToString().Replace(",", ".");
             }
-            else if (Parameters[Index].DbType == System.Data.DbType.Boolean)
+            else if (Parameters[Index].DbType == System.Data.DbType.Boolean && !"NULL".Equals(Parameters[Index].Value))
             {
                 Parameters[Index].Value = Convert.ToBoolean(Parameters[Index].Value) ? 1 : 0;
             }

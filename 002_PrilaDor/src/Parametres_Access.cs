@@ -136,6 +136,7 @@ namespace PrilaDor
             Parameters.Add(new DataParameter("paramKey", DbType.String, oParam.Key));
             Parameters.Add(new DataParameter("paramValue", DbType.String, oParam.Value));
             Parameters.Add(new DataParameter("paramCategory", DbType.String, oParam.Category.ToString()));
+            Parameters.Add(new DataParameter("paramDisplayName", DbType.String, oParam.DisplayName));
             ExecuteNonQuery();
         }
         /**

@@ -21,6 +21,7 @@ namespace BackEnd.Tests
             File.WriteAllText(Path.Combine(_dossier, "b?.txt".Replace("?", "")), "B");
             string zip = Path.Combine(_dossier, "x.zip");
             Utils.ZipFiles(zip, Path.Combine(_dossier, "a.txt"), Path.Combine(_dossier, "b.txt"), Path.Combine(_dossier, "absent.txt"));
+            using (File.Open(Path.Combine(_dossier, "a.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
 
             string extrait = Utils.Unzip(zip, Path.Combine(_dossier, "sortie"));
             Assert.Equal(Path.Combine(_dossier, "sortie", "ExtractZip_0"), extrait);
@@ -55,12 +56,17 @@ namespace BackEnd.Tests
             Utils.ConvertAudioFile(source, Path.Combine(_dossier, "sortie.mp3"), Utils.AudiofileTypes.mp3);
             byte[] mp3 = File.ReadAllBytes(Path.Combine(_dossier, "sortie.mp3"));
             Assert.True(mp3.Length > 1000 && (Encoding.ASCII.GetString(mp3, 0, 3) == "ID3" || mp3[0] == 0xFF));
+
+            File.WriteAllText(Path.Combine(_dossier, "pas-du-son.wav"), "pas du son");
+            Utils.ConvertAudioFile(Path.Combine(_dossier, "pas-du-son.wav"), Path.Combine(_dossier, "rien.wav"), Utils.AudiofileTypes.wav, out erreur, out journal);
+            Assert.True(erreur);
         }
 
         [Fact]
         public void TestAudioFileEtSesDrapeaux()
         {
             string source = Audio.Sinus(Path.Combine(_dossier, "source.wav"), 22050, 1, 1, 0.002);
+            int temporaires = Directory.GetFiles(Path.GetTempPath(), "temp*.wav").Length;
             bool erreur;
             StringBuilder journal;
             FormatAudio format = Utils.TestAudioFile(source, out erreur, out journal);
@@ -75,6 +81,7 @@ namespace BackEnd.Tests
             FormatAudio fort = Utils.TestAudioFile(Audio.Sinus(Path.Combine(_dossier, "fort.wav"), 22050, 1, 1, 1), out erreur, out journal);
             Assert.True(fort.bSature);
             Assert.False(fort.bFaible);
+            Assert.Equal(temporaires, Directory.GetFiles(Path.GetTempPath(), "temp*.wav").Length);
         }
 
         [Fact]

@@ -16,16 +16,17 @@ namespace IxneVio
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             string format = "{0:F4}";
+            FormatType formatType = Format;
 
             if (parameter is FormatType)
             {
-                Format = (FormatType)parameter;
+                formatType = (FormatType)parameter;
             }
             else if (parameter is string)
             {
                 try
                 {
-                    Format = (FormatType)Enum.Parse(typeof(FormatType), parameter as string, true);
+                    formatType = (FormatType)Enum.Parse(typeof(FormatType), parameter as string, true);
                 }
                 catch (Exception)
                 {
@@ -33,7 +34,7 @@ namespace IxneVio
                 }
             }
 
-            switch (Format)
+            switch (formatType)
             {
                 case FormatType.Tension:
                     format = "{0:F2}";

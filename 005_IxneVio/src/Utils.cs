@@ -165,7 +165,7 @@ namespace IxneVio
         {
             TimeSpan mTmp = TimeSpan.FromSeconds(value);
             if (Round)
-                mTmp = new TimeSpan(mTmp.Hours, mTmp.Minutes, mTmp.Seconds);
+                mTmp = new TimeSpan(mTmp.Days, mTmp.Hours, mTmp.Minutes, mTmp.Seconds);
             return mTmp;
         }
         /// <summary>
@@ -231,6 +231,7 @@ namespace IxneVio
                         oZipOutputStream.Write(bData, 0, iSize);
                         iSize = oFileStream.Read(bData, 0, bData.Length);
                     }
+                    oFileStream.Close();
                 }
             }
 
@@ -444,8 +445,9 @@ namespace IxneVio
             string OutputFileName = getUniqueFilename(Path.GetTempPath(), "temp", ".wav");
 
             _Retour = ExecuteCommandSyncWithInfos("ffmpeg", "-i \"" + FileFullName + "\" -acodec pcm_s16le -ar 16000 -ac 1 -ss 00:00:00 -t 00:10:00 \"" + OutputFileName + "\"", out isError, out SBLog, true);
-            new WaveFileReader(OutputFileName);
+            new WaveFileReader(OutputFileName).Dispose();
             waveformGenerateWorker(OutputFileName);
+            File.Delete(OutputFileName);
             return _Retour;
         }
         private static void waveformGenerateWorker(string path)
@@ -490,6 +492,7 @@ namespace IxneVio
                 compteurTotal += 1;
 
             }
+            audioFileReader.Dispose();
             if (PeakMinValue > 300 && (((float)compteur / (float)compteurTotal) > 0.2) && _Retour != null)
                 _Retour.bSature = true;
             if (PeakMinValue < 100 && _Retour != null)
@@ -538,7 +541,7 @@ namespace IxneVio
                     catch (Exception)
                     {
                         
-                        return;
+                        throw;
                     }
 
                    
@@ -821,11 +824,15 @@ namespace IxneVio
                     process.StartInfo = startInfo;
                     process.Start();
 
+                    StringBuilder sbErreurs = new StringBuilder();
                     while (!process.StandardError.EndOfStream)
                     {
                         string line = process.StandardError.ReadLine();
-                        throw new Exception(line);
+                        sbErreurs.AppendLine(line);
                     }
+                    process.WaitForExit();
+                    if (process.ExitCode != 0)
+                        throw new Exception(sbErreurs.ToString().Trim());
                 }
                 finally
                 {
@@ -992,6 +999,8 @@ namespace IxneVio
                     }
 
                 }
+                process.WaitForExit();
+                isError = process.ExitCode != 0;
             }
             return new FormatAudio(Titre, codec, bitPerSample, channel, hertz, bitrateK, inputfilename, duration);
         }
@@ -1029,6 +1038,8 @@ namespace IxneVio
 
                     }
                 }
+                process.WaitForExit();
+                isError = process.ExitCode != 0;
             }
             catch (Exception)
             {

@@ -108,6 +108,7 @@ namespace VELMETRA_Launcher
 		{
 			if(AutoUpdate.IsLanceurMAJ)
 			{
+				this._mutex.Dispose();
 				Process.Start(System.Windows.Forms.Application.ExecutablePath);
 			}
 			base.OnExit(e);

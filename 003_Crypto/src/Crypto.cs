@@ -63,9 +63,14 @@ namespace Crypto
 	        //Lecture
 	        while (!pr.StandardError.EndOfStream)
 			        {
+				        pr.StandardError.ReadToEnd();
+				        pr.WaitForExit();
+				        pr.Dispose();
 				        return false;
 						    
 			        }
+			        pr.WaitForExit();
+			        pr.Dispose();
 			        return true;
         }
 
@@ -96,6 +101,8 @@ namespace Crypto
 
 						    
 			        }
+			        pr.WaitForExit();
+			        pr.Dispose();
 			        return sb.ToString();
         }
 

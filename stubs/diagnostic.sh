@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
-# Démarre ici la fenêtre de diagnostic (009_VelroRen) avec ses stand-ins : la base faite du schéma si elle manque,
+# Démarre ici la fenêtre de diagnostic (VelroRen) avec ses stand-ins : la base faite du schéma si elle manque,
 # un serveur de mise à jour stand-in (stubs/MiseAJour servi sur 127.0.0.1) que nomme URLServerUpdate,
 # un dossier des projets sur cette machine, Xvfb s'il n'y a pas d'écran, puis le programme sous Mono.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-dotnet build 009_VelroRen -nologo -v q
-BIN=009_VelroRen/bin/Debug/net48
+dotnet build VelroRen -nologo -v q
+BIN=VelroRen/bin/Debug/net48
 PORT=${VELMETRA_PORT_MAJ:-8765}
 PROJETS=${VELMETRA_PROJETS:-/var/tmp/velmetra}
 [ -f "$BIN/VELMETRA.db" ] || sqlite3 "$BIN/VELMETRA.db" < "$BIN/VELMETRA.sql"

@@ -19,7 +19,7 @@ namespace PrilaDor
             AudioFiles ListFichierAudio = new AudioFiles();
             foreach (OleDbDataReader Element in ExecuteReader())
             {
-                ((List<FichierAudio>)ListFichierAudio).Add(LoadFromDb(Element));
+                ListFichierAudio.Add(LoadFromDb(Element));
             }
             return ListFichierAudio;
         }
@@ -140,8 +140,8 @@ namespace PrilaDor
         #endregion
 
         #region INSERT, UPDATE, DELETE
-        public void InsertFichierAudio(string _libelleFichier, 
-                                       string _libelleFichier_2,
+        public void InsertFichierAudio(string Reference, 
+                                       string Nom,
                                        string Avancement,
                                        string IdJob,
                                        float NiveauVolume,
@@ -153,8 +153,8 @@ namespace PrilaDor
                                        string FichierOriginal)
         {
             InitializeQuery("INSERT INTO [FichierAudio]({0}) VALUES({1})");
-            Parameters.Add(new DataParameter("Reference", DbType.String, _libelleFichier));
-            Parameters.Add(new DataParameter("Nom", DbType.String, _libelleFichier_2));
+            Parameters.Add(new DataParameter("Reference", DbType.String, Reference));
+            Parameters.Add(new DataParameter("Nom", DbType.String, Nom));
             Parameters.Add(new DataParameter("Avancement", DbType.String, Avancement));
             Parameters.Add(new DataParameter("IdJob", DbType.String, IdJob));
             Parameters.Add(new DataParameter("NiveauVolume", DbType.Double, NiveauVolume));
@@ -185,10 +185,10 @@ namespace PrilaDor
             ExecuteNonQuery();
         }
 
-        public void UpdateProgress(string TransfertFTPEnPause, string NomFA)
+        public void UpdateProgress(string Avancement, string NomFA)
         {
             InitializeQuery("UPDATE [FichierAudio] set Avancement=? WHERE Nom=?");
-            Parameters.Add(new DataParameter("Avancement", DbType.String, TransfertFTPEnPause));
+            Parameters.Add(new DataParameter("Avancement", DbType.String, Avancement));
             Parameters.Add(new DataParameter("Nom", DbType.String, NomFA));
             ExecuteNonQuery();
         }

@@ -5,7 +5,6 @@ using OpenSSL.SSL;
 using OpenSSL.Core;
 using System.Net.Sockets;
 using System;
-using Diagnostic= System.Diagnostics.Process;
 using System.Diagnostics;
 using System.Text;
 
@@ -29,8 +28,8 @@ namespace Crypto
            	privateKey, MessageDigest.SHA512, "/", DateTime.Now, TimeSpan.FromDays(365), GetCertificateExtensions());
 
             //Creation et remplissage des fichiers
-            var temps = BIO.File(cheminClePub, "w");
-            CA.Certificate.Write(temps);
+            var pub = BIO.File(cheminClePub, "w");
+            CA.Certificate.Write(pub);
             var priv = BIO.File(chemClePriv, "w");
             privateKey.WritePrivateKey(priv, Cipher.DES_EDE3_CBC, password);
 
@@ -38,7 +37,7 @@ namespace Crypto
             CA.Dispose();
             privateKey.Dispose();
             priv.Dispose();
-            temps.Dispose();
+            pub.Dispose();
         }
 
         /*   DECRYPTED THE SPECIFED FILE AND CREATED A NEW FILE   */
@@ -54,7 +53,7 @@ namespace Crypto
 		    inf.RedirectStandardError = true;
 		    inf.UseShellExecute = false;
 		    inf.EnvironmentVariables["CRYPTO_PASSIN"] = password ?? "";
-		    Diagnostic pr = new Diagnostic();
+		    Process pr = new Process();
 		    inf.CreateNoWindow = true;
 
 	        pr.StartInfo = inf;
@@ -85,7 +84,7 @@ namespace Crypto
             inf.RedirectStandardOutput = true;
 		    inf.RedirectStandardError = true;
 		    inf.UseShellExecute = false;
-		    Diagnostic pr = new Diagnostic();
+		    Process pr = new Process();
 		    inf.CreateNoWindow = true;
 
 	        pr.StartInfo = inf;

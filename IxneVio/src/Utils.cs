@@ -461,8 +461,8 @@ namespace IxneVio
 
 
             List<float> listePeak = new List<float>();
-            float PeakMinValue = float.MinValue;
-            float PeakMaxValue = float.MaxValue;
+            float PeakMaxValue = float.MinValue;
+            float PeakMinValue = float.MaxValue;
 
             while (audioFileReader.CanRead && (audioFileReader.Position < audioFileReader.Length))
             {
@@ -472,10 +472,10 @@ namespace IxneVio
 
                 listePeak.Add(max.LeftMaxVolume * 1000);
                 listePeak.Add(max.RightMaxVolume * 1000);
-                if ((max.RightMaxVolume * 1000) > PeakMinValue)
-                    PeakMinValue = max.RightMaxVolume * 1000;
-                if ((max.RightMaxVolume * 1000) < PeakMaxValue)
+                if ((max.RightMaxVolume * 1000) > PeakMaxValue)
                     PeakMaxValue = max.RightMaxVolume * 1000;
+                if ((max.RightMaxVolume * 1000) < PeakMinValue)
+                    PeakMinValue = max.RightMaxVolume * 1000;
 
             }
 
@@ -485,19 +485,19 @@ namespace IxneVio
             foreach (float peak in listePeak)
             {
 
-                if ((peak + 200) >= PeakMinValue)
+                if ((peak + 200) >= PeakMaxValue)
                     compteur += 1;
-                if (peak - (PeakMinValue / 10) <= 0)
+                if (peak - (PeakMaxValue / 10) <= 0)
                     compteur_low += 1;
                 compteurTotal += 1;
 
             }
             audioFileReader.Dispose();
-            if (PeakMinValue > 300 && (((float)compteur / (float)compteurTotal) > 0.2) && _Retour != null)
+            if (PeakMaxValue > 300 && (((float)compteur / compteurTotal) > 0.2) && _Retour != null)
                 _Retour.bSature = true;
-            if (PeakMinValue < 100 && _Retour != null)
+            if (PeakMaxValue < 100 && _Retour != null)
                 _Retour.bFaible = true;
-            if (PeakMinValue > 100 && (((float)compteur_low / (float)compteurTotal) > 0.2) && _Retour != null)
+            if (PeakMaxValue > 100 && (((float)compteur_low / compteurTotal) > 0.2) && _Retour != null)
                 _Retour.bBruit = true;
 
         }
@@ -898,9 +898,9 @@ namespace IxneVio
             string inputfilename = "";
             string Titre = "";
             string codec = "";
-            int bitPerSample = 0;
+            int frequence = 0;
             int channel = 0;
-            string hertz = "";
+            string echSize = "";
             int bitrateK = 0;
             using (Process process = new System.Diagnostics.Process())
             {
@@ -982,7 +982,7 @@ namespace IxneVio
                             {
                                 codec = match2.Groups[1].Value;
                             }
-                            bitPerSample = (int)ConversionStringToFloat(match.Groups[2].Value);
+                            frequence = (int)ConversionStringToFloat(match.Groups[2].Value);
                             string channels = match.Groups[3].Value;
                             if (channels.Equals("stereo"))
                                 channel = 2;
@@ -992,7 +992,7 @@ namespace IxneVio
                                 channel = 1;
                             else if (channels.Equals("2 channels"))
                                 channel = 2;
-                            hertz = match.Groups[4].Value;
+                            echSize = match.Groups[4].Value;
                             bitrateK = (int)ConversionStringToFloat(match.Groups[5].Value);
 
                         }
@@ -1002,7 +1002,7 @@ namespace IxneVio
                 process.WaitForExit();
                 isError = process.ExitCode != 0;
             }
-            return new FormatAudio(Titre, codec, bitPerSample, channel, hertz, bitrateK, inputfilename, duration);
+            return new FormatAudio(Titre, codec, frequence, channel, echSize, bitrateK, inputfilename, duration);
         }
 
         private static TimeSpan ExecuteCommandSync(string command, string parameters, out bool isError, out StringBuilder SBLog)

@@ -119,13 +119,13 @@ namespace PridaTec
                 {
                     if (EstSecuriseP && Password != null)
                     {
-                        string[] allDrives = Directory.GetFiles(ProjectTranscriptionPath, "*.ENC", SearchOption.TopDirectoryOnly); 
-                        if (allDrives.Length != 0)
+                        string[] allEncFiles = Directory.GetFiles(ProjectTranscriptionPath, "*.ENC", SearchOption.TopDirectoryOnly); 
+                        if (allEncFiles.Length != 0)
                         {
                             string[] allKeys = Directory.GetFiles(ProjectTranscriptionPath, "*.pvk", SearchOption.TopDirectoryOnly);
 
                             if(allKeys.Length != 0)
-                                Crypto.Crypto.decrypterFichier(allKeys[0], allDrives[0], theFile, Password);
+                                Crypto.Crypto.decrypterFichier(allKeys[0], allEncFiles[0], theFile, Password);
                             if (File.Exists(theFile))
                             {
                                 return theFile;

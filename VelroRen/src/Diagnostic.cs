@@ -75,12 +75,12 @@ namespace VelroRen
             Boolean bReturn;
             Boolean permissionOK = true;
             string Message = null;
-            string strURL;
+            string strErreur;
 
 			try 
 			{
 
-                if (Context.Current.isInternetConnected(out strURL))
+                if (Context.Current.isInternetConnected(out strErreur))
                 {
                     VelroRen.ServiceLicence.Licence oService = new ServiceLicence.Licence();
                     oService.isJetonOK("");
@@ -89,7 +89,7 @@ namespace VelroRen
                 }
                 else
                 {
-                    throw new Exception("Téléchargement impossible : " + strURL);
+                    throw new Exception("Téléchargement impossible : " + strErreur);
                 }
 
 			}

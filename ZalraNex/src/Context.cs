@@ -266,18 +266,18 @@ namespace ZalraNex{
         /// <param name="ErrorMessage">Message d'ereur éventuel</param>
         public void QueueFile(string AudioFileName, string ProjectReference, string TranscriptionFileName, string ContactMailAdress, string description, bool Confidentiel, out string ErrorMessage)
         {
-            AudioFiles FilsAudioProjet = new AudioFiles();
+            AudioFiles FichiersAudioProjet = new AudioFiles();
             Projet ProjetVirtuel = new Projet();
             ProjetVirtuel.ReferenceP = ProjectReference;
-            AudioFileController ControlleurFils = new AudioFileController();
-            FilsAudioProjet = ControlleurFils.getAudioFilesByProject(ProjetVirtuel);
+            AudioFileController ControlleurFichiers = new AudioFileController();
+            FichiersAudioProjet = ControlleurFichiers.getAudioFilesByProject(ProjetVirtuel);
 
             // Les fichiers audios avec fournis tels quels s'il s'agit d'un fichier unique
             // sinon on fournit le fichier unique original afin de permetre le decoupage avec des marges dans les fichiers audios qui ont ete decoupes sur du blanc
             // on verifie que l'on a bien un fichier unique
             int nbAudiofiles = 0;
             string OriginalAudioFileName = "";
-            foreach (FichierAudio currentFile in FilsAudioProjet)
+            foreach (FichierAudio currentFile in FichiersAudioProjet)
             {
                 if (currentFile.NumeroPiste != FichierAudio.PISTE_VIRTUELLE)
                 {

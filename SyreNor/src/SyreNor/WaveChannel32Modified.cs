@@ -13,7 +13,7 @@ namespace SyreNor
 
 	public class WaveChannel32Modified : WaveStream
 	{
-		private WaveChannel32 _inputStreamTab;
+		private WaveChannel32 _inputStream;
 
 		private float _waveFormatVitesse; // * _waveFormat.SampleRate
 		private Speeds _vitesseLecture;
@@ -45,54 +45,54 @@ namespace SyreNor
 		}
 
 		public WaveChannel32Modified(WaveStream AudioStream) {
-			_inputStreamTab = new NAudio.Wave.WaveChannel32(AudioStream);
-            _inputStreamTab.Position = 0;
+			_inputStream = new NAudio.Wave.WaveChannel32(AudioStream);
+            _inputStream.Position = 0;
 			VitesseLecture = Speeds.Vitesse2;
 		}
 
 		public override int Read(byte[] buffer, int offset, int count) {
-			return _inputStreamTab.Read(buffer, offset, count);
+			return _inputStream.Read(buffer, offset, count);
 		}
 
         public float Volume {
-            get { return _inputStreamTab.Volume; }
+            get { return _inputStream.Volume; }
             set {
-                if (value == _inputStreamTab.Volume)
+                if (value == _inputStream.Volume)
                     return;
 
-                _inputStreamTab.Volume = value;
+                _inputStream.Volume = value;
             }
         }
 
 		public override long Length {
-			get { return (long)(_inputStreamTab.Length * _waveFormatVitesse); }
+			get { return (long)(_inputStream.Length * _waveFormatVitesse); }
 		}
 
 		public override WaveFormat WaveFormat {
-			get { return WaveFormat.CreateIeeeFloatWaveFormat((int)(_inputStreamTab.WaveFormat.SampleRate * _waveFormatVitesse), 2); }
+			get { return WaveFormat.CreateIeeeFloatWaveFormat((int)(_inputStream.WaveFormat.SampleRate * _waveFormatVitesse), 2); }
 		}
 
 		public override long Position {
-			get { return (long)(_inputStreamTab.Position * _waveFormatVitesse); }
+			get { return (long)(_inputStream.Position * _waveFormatVitesse); }
 			set { 
-				_inputStreamTab.Position = value;
+				_inputStream.Position = value;
 
 				if(_waveFormatVitesse != 0)
 					switch(VitesseLecture) {
 						case Speeds.Vitesse0:
-							_inputStreamTab.Position = (10 * value) / 8;
+							_inputStream.Position = (10 * value) / 8;
 							break;
 						case Speeds.Vitesse1:
-							_inputStreamTab.Position = (10 * value) / 9;
+							_inputStream.Position = (10 * value) / 9;
 							break;
 						case Speeds.Vitesse2:
-							_inputStreamTab.Position = (10 * value) / 10;
+							_inputStream.Position = (10 * value) / 10;
 							break;
 						case Speeds.Vitesse3:
-							_inputStreamTab.Position = (10 * value) / 12;
+							_inputStream.Position = (10 * value) / 12;
 							break;
 						case Speeds.Vitesse4:
-							_inputStreamTab.Position = (10 * value) / 14;
+							_inputStream.Position = (10 * value) / 14;
 							break;
 						default:
 							break;

@@ -29,15 +29,7 @@ namespace SELLELIN
             {
                 try
                 {
-                    bool isSecured = true;
-                    if (Utils.getValueFromFtpConfigFile("TransfertSecurise").ToLower() == "true")
-                    {
-                        isSecured = true;
-                    } else
-                    {
-                        isSecured = false;
-                    }
-                    return isSecured;
+                    return Utils.getValueFromFtpConfigFile("TransfertSecurise").ToLower() == "true";
                 }
                 catch (Exception) { return false; }
             }
@@ -222,7 +214,7 @@ namespace SELLELIN
             }
             catch (Exception exception)
             {
-                /// 5.2 : relance automatique si le FTP s'est arreté tout seul (FTP Timeout)
+                /// relance automatique si le FTP s'est arreté tout seul (FTP Timeout)
                 _fileAttente.TraitementEnCours = false;
                 if (!_elem.FTPAborted)
                 {

@@ -93,7 +93,7 @@ namespace SELLELIN
                     _listeElemRelancesAuto.Add(elem);
                     elem.NbRelanceAuto++;
                 }
-                // 6.4.3 : on reessaye qu'une fois  
+                // on reessaye qu'une fois  
                 if (elem.NbRelanceAuto > 1)
                 {
                     bRelancer = false;

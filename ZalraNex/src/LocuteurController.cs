@@ -52,13 +52,13 @@ namespace ZalraNex
         public List<Speaker> getLocuteursByProject(string ProjectRef)
         {
             ProjectController ProjCtrl = new ProjectController();
-            Projet LaboProject = ProjCtrl.getProjectFromRef(ProjectRef);
+            Projet Project = ProjCtrl.getProjectFromRef(ProjectRef);
 
-            LaboProject.AudioFiles = new AudioFileController().getAudioFilesByProject(LaboProject);
+            Project.AudioFiles = new AudioFileController().getAudioFilesByProject(Project);
 
             
             XMLConverter convert = new XMLConverter();
-            convert.readXML(Context.Current.getTranscriptionPath(LaboProject));
+            convert.readXML(Context.Current.getTranscriptionPath(Project));
             
 
             XMLParser xml = new XMLParser();

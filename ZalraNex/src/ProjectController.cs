@@ -177,12 +177,8 @@ namespace ZalraNex
 
             ProjectToArchive.AudioFiles = new AudioFileController().getAudioFilesByProject(ProjectToArchive);
 
-            bool bConvertMP3 = false;
             string strExport = Utils.getValueFromDbConfigFile("ExportMP3");
-            if (strExport == null || strExport.ToLower() == "true")
-                bConvertMP3 = true;
-            else
-                bConvertMP3 = false;
+            bool bConvertMP3 = strExport == null || strExport.ToLower() == "true";
             ExportProject(ProjectToArchive, Path.Combine(Context.Current.Parameters(ApplicationParameters.ApplicationFilesPath), "Archive", Utils.FilenameConvert(ProjectToArchive.ReferenceP + "_" + ProjectToArchive.TitreP + ".zip")), bConvertMP3);
             new ProjectController().Delete(ProjectToArchive, false);
         }
